@@ -1,0 +1,75 @@
+using UnityEngine;
+
+namespace SynoVio.Actor
+{
+        public class MecanimActor : Actor
+        {
+                protected Animator m_Animator = null;
+
+                public override bool IsValid
+                {
+			get { return m_GameObject != null && m_Animator != null; }
+                }
+
+                /// <summary>
+                /// When the state is already current, only the speed is reset to 1 and no crossfade
+                /// happens; fSpeed is applied only when switching or never in the forced path.
+                /// </summary>
+                public virtual bool ChangeAnimatorSate(string stateName, float fSpeed, float fBlendTime, bool bForce)
+                {
+                        if (!IsValid)
+                                return false;
+
+                        if ( bForce )
+                        {
+                                m_Animator.CrossFade(stateName, fBlendTime);
+                        }
+                        else
+                        {
+                                if ( !m_Animator.GetCurrentAnimatorStateInfo( 0 ).IsName( stateName ) )
+                                {
+                                        m_Animator.speed = fSpeed;
+                                        m_Animator.CrossFade(stateName, fBlendTime);
+                                }
+                                else
+                                {
+                                        m_Animator.speed = 1.0f;
+                                }
+                        }
+
+                        return true;
+                }
+
+                /// <summary>
+                /// Uses the last clip reported on the layer; looping states never count as ended.
+                /// </summary>
+                public bool IsAnimationEnd(string name, ushort animLayer)
+                {
+                        AnimatorStateInfo animState = m_Animator.GetCurrentAnimatorStateInfo(animLayer);
+                        AnimationInfo [] animInfos = m_Animator.GetCurrentAnimationClipState(animLayer);
+
+                        AnimationClip animClip = null;
+
+                        for ( int i = 0 ; i < animInfos.Length; ++i )
+                        {
+                                AnimationInfo a = animInfos[i];
+
+                                animClip = a.clip;
+                        }
+
+                        if ( animState.loop )
+                                return false;
+
+                        if (animState.IsName( name ) )
+                        {
+                                // normalizedTime counts loops, so 1.0 means one full play; it is
+                                // compared here with the clip length in seconds, e.g. a 2 s clip
+                                // needs normalizedTime 2.0.
+                                if ( animState.normalizedTime >= animClip.length)
+                                        return true;
+                        }
+
+                        return false;
+                }
+        }
+}
