@@ -6,7 +6,7 @@ using SynoVio.Event;
 
 namespace SynoVio
 {
-        public sealed class MainFrame : DSingleton<MainFrame>
+        public sealed class MainFrame : DMonoSingleton<MainFrame>
         {
                 private Transform _refMainRoot = null;
                 private bool _bValisynoVio = false;

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace SynoVio.Interface
+{
+        public interface ICommonMgr
+        {
+                bool Initialize(Transform refParent);
+                void Terminate();
+        }
+}
