@@ -81,4 +81,31 @@ namespace SynoVio.Tests
                         return Handles;
                 }
         }
+
+        /// <summary>
+        /// A temporary folder that Resources loads from until Dispose points it back.
+        /// </summary>
+        sealed class TempResources : IDisposable
+        {
+                public readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                private readonly string _before = Resources.Folder;
+
+                public TempResources()
+                {
+                        Resources.Folder = Folder;
+                }
+
+                public void Write(string path, string text)
+                {
+                        string file = Path.Combine(Folder, path);
+                        Directory.CreateDirectory(Path.GetDirectoryName(file));
+                        File.WriteAllText(file, text);
+                }
+
+                public void Dispose()
+                {
+                        Resources.Folder = _before;
+                        Directory.Delete(Folder, true);
+                }
+        }
 }

@@ -7,7 +7,7 @@ namespace SynoVio.Actor
                 protected GameObject m_GameObject = null;
                 protected Transform m_Transform = null;                
                 protected Animation m_Animation = null;
-			protected Animator animator = null;
+			protected Animator m_Animator = null;
 
                 protected float m_fRotationSpeed = 0.3f;
 
@@ -42,6 +42,7 @@ namespace SynoVio.Actor
                         }
 
                         m_Animation = m_GameObject.GetComponent<Animation>();
+                        m_Animator = m_GameObject.GetComponent<Animator>();
 
 			return true;
                 }

@@ -4,8 +4,6 @@ namespace SynoVio.Actor
 {
         public class MecanimActor : Actor
         {
-                protected Animator m_Animator = null;
-
                 public override bool IsValid
                 {
 			get { return m_GameObject != null && m_Animator != null; }
@@ -62,10 +60,8 @@ namespace SynoVio.Actor
 
                         if (animState.IsName( name ) )
                         {
-                                // normalizedTime counts loops, so 1.0 means one full play; it is
-                                // compared here with the clip length in seconds, e.g. a 2 s clip
-                                // needs normalizedTime 2.0.
-                                if ( animState.normalizedTime >= animClip.length)
+                                // normalizedTime counts plays of the clip, so 1.0 means one full play.
+                                if ( animState.normalizedTime >= 1.0f)
                                         return true;
                         }
 
