@@ -37,7 +37,7 @@ namespace SynoVio.Table
             return _loadFiles;
         }
 
-        public bool Get(int index, System.Object value)
+        public bool Get(int index, out System.Object value)
         {
             if (_dicItem.ContainsKey(index))
             {
@@ -46,6 +46,7 @@ namespace SynoVio.Table
             }
             else
             {
+                value = null;
                 return false;
             }
         }
@@ -178,7 +179,11 @@ namespace SynoVio.Table
 
         public override IEnumerator ReLoadAsync(MonoBehaviour behaviour, AssetBundle bundle, string fileName)
         {
-            yield break;
+            DTableFile tableFile = ScriptableObject.CreateInstance<DTableFile>();
+
+            yield return behaviour.StartCoroutine(tableFile.LoadXmlAsync(bundle, fileName));
+
+            MergeReLoaded(tableFile, fileName);
         }
 
         public override bool ReLoad(string fileName)
@@ -190,6 +195,15 @@ namespace SynoVio.Table
                 return false;
             }
 
+            return MergeReLoaded(tableFile, fileName);
+        }
+
+        /// <summary>
+        /// The merge that ReLoad and ReLoadAsync share: rows of the loaded file update or add
+        /// records, and the file's record is replaced. False when the file has no data section.
+        /// </summary>
+        private bool MergeReLoaded(DTableFile tableFile, string fileName)
+        {
             DTable table = tableFile.DataTable;
             XmlNode node = tableFile.DataNode;
 
