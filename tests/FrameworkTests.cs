@@ -7,69 +7,69 @@ using Xunit;
 
 namespace SynoVio.Tests
 {
-        public class FrameworkTests
+    public class FrameworkTests
+    {
+        [Fact]
+        public void MainFrameStartsEventMgrUnderRootAndTerminateStopsIt()
         {
-                [Fact]
-                public void MainFrameStartsEventMgrUnderRootAndTerminateStopsIt()
-                {
-                        using (Scene scene = new Scene())
-                        {
-                                Assert.Equal("MainFrameValid", scene.Root.name);
-                                Assert.True(MainFrame.Instance.IsValisynoVio);
-                                EventMgr first = EventMgr.Instance;
-                                Assert.Same(scene.Root.transform, first.RootTransform.parent);
-                                Receiver receiver = scene.Register(1);
-                                first.SendDelayedMsg(0.05f, 0, 1, 7, null);
+            using (Scene scene = new Scene())
+            {
+                Assert.Equal("MainFrameValid", scene.Root.name);
+                Assert.True(MainFrame.Instance.IsValisynoVio);
+                EventMgr first = EventMgr.Instance;
+                Assert.Same(scene.Root.transform, first.RootTransform.parent);
+                Receiver receiver = scene.Register(1);
+                first.SendDelayedMsg(0.05f, 0, 1, 7, null);
 
-                                MainFrame.Instance.Terminate();
-                                Assert.False(MainFrame.Instance.IsValisynoVio);
-                                EngineLoop.Step(0.1f);
-                                first.DispatchDelayedMessages();
-                                Assert.Empty(receiver.Got);
-                                Assert.True(first == null);
+                MainFrame.Instance.Terminate();
+                Assert.False(MainFrame.Instance.IsValisynoVio);
+                EngineLoop.Step(0.1f);
+                first.DispatchDelayedMessages();
+                Assert.Empty(receiver.Got);
+                Assert.True(first == null);
 
-                                bool started = true;
-                                Assert.Contains("Root is null", Scene.Logged(() => started = MainFrame.Instance.Initialize(null)));
-                                Assert.False(started);
-                                Assert.False(MainFrame.Instance.IsValisynoVio);
+                bool started = true;
+                Assert.Contains("Root is null", Scene.Logged(() => started = MainFrame.Instance.Initialize(null)));
+                Assert.False(started);
+                Assert.False(MainFrame.Instance.IsValisynoVio);
 
-                                Assert.True(MainFrame.Instance.Initialize(scene.Root.transform));
-                                Assert.True(MainFrame.Instance.IsValisynoVio);
-                                Assert.True(EventMgr.Instance != null && EventMgr.Instance != first);
-                        }
-                }
-
-                [Fact]
-                public void EntityMgrRegistersFindsRemovesAndRefuses()
-                {
-                        using (Scene scene = new Scene())
-                        {
-                                Assert.Same(scene.Root.transform, EntityMgr.Instance.RootTransform.parent);
-                                Receiver first = scene.Register(1);
-                                Assert.Same(first, EntityMgr.Instance.GetEntityFromID(1));
-                                Assert.Null(EntityMgr.Instance.GetEntityFromID(2));
-
-                                Receiver twin = scene.NewEntity(1);
-                                Assert.Throws<InvalidOperationException>(() => EntityMgr.Instance.RegisterEntity(twin));
-                                EntityMgr.Instance.RemoveEntity(twin);
-                                Assert.Same(first, EntityMgr.Instance.GetEntityFromID(1));
-                                EntityMgr.Instance.RemoveEntity(first);
-                                Assert.Null(EntityMgr.Instance.GetEntityFromID(1));
-
-                                Assert.Throws<ArgumentException>(() => EntityMgr.Instance.RegisterEntity(null));
-                                Receiver undefined = scene.NewEntity(2);
-                                undefined.EntityType = ENTITY_TYPE.UNDEFINED;
-                                Assert.Throws<InvalidOperationException>(() => EntityMgr.Instance.RegisterEntity(undefined));
-
-                                scene.Register(3);
-                                EntityMgr.Instance.Reset();
-                                Assert.Null(EntityMgr.Instance.GetEntityFromID(3));
-
-                                EntityMgr old = EntityMgr.Instance;
-                                old.Terminate();
-                                EngineLoop.Step(0.01f);
-                                Assert.True(old == null);
-                        }
-                }
+                Assert.True(MainFrame.Instance.Initialize(scene.Root.transform));
+                Assert.True(MainFrame.Instance.IsValisynoVio);
+                Assert.True(EventMgr.Instance != null && EventMgr.Instance != first);
+            }
         }
+
+        [Fact]
+        public void EntityMgrRegistersFindsRemovesAndRefuses()
+        {
+            using (Scene scene = new Scene())
+            {
+                Assert.Same(scene.Root.transform, EntityMgr.Instance.RootTransform.parent);
+                Receiver first = scene.Register(1);
+                Assert.Same(first, EntityMgr.Instance.GetEntityFromID(1));
+                Assert.Null(EntityMgr.Instance.GetEntityFromID(2));
+
+                Receiver twin = scene.NewEntity(1);
+                Assert.Throws<InvalidOperationException>(() => EntityMgr.Instance.RegisterEntity(twin));
+                EntityMgr.Instance.RemoveEntity(twin);
+                Assert.Same(first, EntityMgr.Instance.GetEntityFromID(1));
+                EntityMgr.Instance.RemoveEntity(first);
+                Assert.Null(EntityMgr.Instance.GetEntityFromID(1));
+
+                Assert.Throws<ArgumentException>(() => EntityMgr.Instance.RegisterEntity(null));
+                Receiver undefined = scene.NewEntity(2);
+                undefined.EntityType = ENTITY_TYPE.UNDEFINED;
+                Assert.Throws<InvalidOperationException>(() => EntityMgr.Instance.RegisterEntity(undefined));
+
+                scene.Register(3);
+                EntityMgr.Instance.Reset();
+                Assert.Null(EntityMgr.Instance.GetEntityFromID(3));
+
+                EntityMgr old = EntityMgr.Instance;
+                old.Terminate();
+                EngineLoop.Step(0.01f);
+                Assert.True(old == null);
+            }
+        }
+    }
 }

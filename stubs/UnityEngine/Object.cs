@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None, HideAndDontSave }
+    public enum HideFlags { HideAndDontSave }
 
 #pragma warning disable 660, 661 // == and != treat a destroyed object as null; Equals stays by reference
     public class Object
