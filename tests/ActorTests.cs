@@ -92,7 +92,7 @@ namespace SynoVio.Tests
         }
 
         [Fact]
-        public void ChangeAnimationCrossfadesRefusesThePlayingClipAndQueuesWhenForced()
+        public void ChangeAnimationCrossfadesRefusesThePlayingClipAndSwitchesAtOnceWhenForced()
         {
             SynoVio.Actor.Actor actor = NewActor<SynoVio.Actor.Actor>(out GameObject obj);
             actor.LoadActor(obj);
@@ -106,11 +106,10 @@ namespace SynoVio.Tests
             Assert.False(actor.ChangeAnimation("idle"));
             Assert.False(actor.IsAnimationEnd("idle"));
             Assert.True(actor.ChangeAnimation("walk", true));
-
-            EngineLoop.Step(1.1f);
             Assert.True(actor.IsAnimationEnd("idle"));
             Assert.False(actor.IsAnimationEnd("walk"));
-            EngineLoop.Step(0.5f);
+
+            EngineLoop.Step(0.6f);
             Assert.True(actor.IsAnimationEnd("walk"));
             DestroyNow(obj);
         }

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using SynoVio.Actor;
 using SynoVio.Event;
+using SynoVio.Misc;
 using Xunit;
 
 namespace SynoVio.Tests
@@ -91,6 +92,7 @@ namespace SynoVio.Tests
             Assert.True(a.Equals((object)near));
             Assert.False(a < near || a > near);
             Assert.False(a.Equals("not a telegram"));
+            Assert.Equal(a.GetHashCode(), near.GetHashCode());
 
             Telegram later = new Telegram(1.0f + 2 * Telegram.SmallestDelay, 0, 0, 0, null);
             Assert.True(a != later);
@@ -101,6 +103,7 @@ namespace SynoVio.Tests
             Assert.True(a != otherMsg && a < otherMsg && otherMsg > a);
             Assert.True(new Telegram(0.99f, 2, 0, 0, null) > a);
             Assert.True(new Telegram(1.01f, 1, 1, 9, null) < a);
+            Assert.True(new MsgComparer().Compare(0.2f, 0.5f) < 0);
         }
     }
 }

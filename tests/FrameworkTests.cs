@@ -17,6 +17,10 @@ namespace SynoVio.Tests
                 Assert.Equal("MainFrameValid", scene.Root.name);
                 Assert.True(MainFrame.Instance.IsValisynoVio);
                 EventMgr first = EventMgr.Instance;
+                // Unity wakes a scene's component even when Instance has already found it.
+                first.Awake();
+                EngineLoop.Step(0.01f);
+                Assert.True(first != null);
                 Assert.Same(scene.Root.transform, first.RootTransform.parent);
                 Receiver receiver = scene.Register(1);
                 first.SendDelayedMsg(0.05f, 0, 1, 7, null);

@@ -190,7 +190,7 @@ namespace SynoVio.Actor
 
                         if ( bForce )
                         {
-                                m_Animation.CrossFadeQueued(name);
+                                m_Animation.CrossFade(name, fadeLength);
                         }
                         else
                         {

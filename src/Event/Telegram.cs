@@ -46,7 +46,7 @@ namespace SynoVio.Event
                 }
 
                 /// <summary>
-                /// ExtraInfo is ignored here but is used by GetHashCode and the ordering operators.
+                /// ExtraInfo is ignored here but is used by the ordering operators.
                 /// </summary>
                 public bool Equals( Telegram tel )
                 {
@@ -57,12 +57,12 @@ namespace SynoVio.Event
                 }
 
                 /// <summary>
-                /// Rebuilds the hash text on each call from time, sender, receiver and message;
-                /// ExtraInfo must be non-null or ToString throws.
+                /// Rebuilds the hash text on each call from sender, receiver and message; the time is
+                /// left out, since telegrams within SmallestDelay of each other are equal.
                 /// </summary>
                 public override int GetHashCode()
                 {
-                        unique = string.Format( "{0}{1}{2}{3}", DispatchTime,  Sender, Receiver, Msg, ExtraInfo.ToString() );
+                        unique = string.Format( "{0}{1}{2}", Sender, Receiver, Msg );
                         return unique.GetHashCode();
                 }
 
@@ -76,7 +76,7 @@ namespace SynoVio.Event
 
                 public static bool operator != ( Telegram refT1, Telegram refT2 )
                 {
-                        return ( Mathf.Abs( refT1.DispatchTime - refT2.DispatchTime) > SmallestDelay)
+                        return ( Mathf.Abs( refT1.DispatchTime - refT2.DispatchTime) >= SmallestDelay)
                                || (refT1.Sender != refT2.Sender)
                                || (refT1.Receiver != refT2.Receiver)
                                || (refT1.Msg != refT2.Msg);

@@ -102,7 +102,7 @@ namespace SynoVio.Misc
 
                         if (DMonoPersistSingleton<T>._instance == null)
                                 DMonoPersistSingleton<T>._instance = this as T;  
-                        else
+                        else if (DMonoPersistSingleton<T>._instance != this)
                                 // 한개 이상의 싱글턴 객체가 없게 처리
                                 Destroy(gameObject); 
                 }

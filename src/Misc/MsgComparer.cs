@@ -7,7 +7,7 @@ namespace SynoVio.Misc
         {
                 public int Compare (float x, float y)
                 {
-                        return (x - y > 0) ? 1 : 0;
+                        return (x - y > 0) ? 1 : ((x - y < 0) ? -1 : 0);
                 }
         }
 }

@@ -88,6 +88,7 @@ namespace SynoVio.Table
             if (table == null || node == null)
             {
                 Debug.LogError("no Data");
+                GameObject.Destroy(tableFile);
                 yield break;
             }
 
@@ -136,6 +137,7 @@ namespace SynoVio.Table
             if (!tableFile.LoadXml(fileName))
             {
                 Debug.LogError("DContainerBase Load xml file error!!");
+                GameObject.Destroy(tableFile);
                 return false;
             }
 
@@ -145,6 +147,7 @@ namespace SynoVio.Table
             if (table == null || node == null)
             {
                 Debug.LogError("no Data");
+                GameObject.Destroy(tableFile);
                 return false;
             }
 
@@ -192,6 +195,7 @@ namespace SynoVio.Table
             if (!tableFile.LoadXml(fileName))
             {
                 Debug.LogError("DContainerBase Load xml file error!!");
+                GameObject.Destroy(tableFile);
                 return false;
             }
 
@@ -210,6 +214,7 @@ namespace SynoVio.Table
             if (table == null || node == null)
             {
                 Debug.LogError("no Data");
+                GameObject.Destroy(tableFile);
                 return false;
             }
 

@@ -194,6 +194,7 @@ namespace SynoVio.Table
             if (_columTable != null)
             {
                 Destroy(_columTable);
+                _columTable = null;
             }
 
             _dataNode = null;

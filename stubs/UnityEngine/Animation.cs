@@ -8,11 +8,11 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
-    // A clip plays from its CrossFade until its length has passed on Time.time; one queued clip follows it.
+    // A clip plays from its CrossFade until its length has passed on Time.time.
     public class Animation : Component
     {
         private readonly Dictionary<string, AnimationClip> _clips = new Dictionary<string, AnimationClip>();
-        private string _playing, _queued;
+        private string _playing;
         private float _end;
 
         public void AddClip(AnimationClip clip, string newName)
@@ -23,34 +23,12 @@ namespace UnityEngine
         public void CrossFade(string animation, float fadeLength)
         {
             _playing = animation;
-            _queued = null;
             _end = Time.time + _clips[animation].length;
-        }
-
-        public void CrossFadeQueued(string animation)
-        {
-            Advance();
-            if (_playing == null)
-                CrossFade(animation, 0);
-            else
-                _queued = animation;
         }
 
         public bool IsPlaying(string name)
         {
-            Advance();
-            return _playing == name;
-        }
-
-        private void Advance()
-        {
-            while (_playing != null && Time.time >= _end)
-            {
-                _playing = _queued;
-                _queued = null;
-                if (_playing != null)
-                    _end += _clips[_playing].length;
-            }
+            return _playing == name && Time.time < _end;
         }
     }
 
