@@ -75,7 +75,7 @@ public static class Program
                 Console.WriteLine("After Unload: " + items.Count() + " rows, " + items.GetLoadFiles().Count + " files");
 
                 MainFrame.Instance.Terminate();
-                Console.WriteLine("MainFrame valid after Terminate: " + MainFrame.Instance.IsValisynoVio);
+                Console.WriteLine("MainFrame valid after Terminate: " + MainFrame.Instance.IsValid);
         }
 
         private static string Show(Vector3 v)

@@ -9,10 +9,10 @@ namespace SynoVio
         public sealed class MainFrame : DMonoSingleton<MainFrame>
         {
                 private Transform _refMainRoot = null;
-                private bool _bValisynoVio = false;
+                private bool _bValid = false;
 
                 /// <summary>
-                /// Returns false and leaves IsValisynoVio false if the root is null or the event
+                /// Returns false and leaves IsValid false if the root is null or the event
                 /// manager fails to start.
                 /// </summary>
                 public bool Initialize(Transform refParent)
@@ -35,7 +35,7 @@ namespace SynoVio
                         }
                         
                         Debug.Log( "EventMgr init success" );
-                        _bValisynoVio = true;
+                        _bValid = true;
 
                         return true;
                 }
@@ -49,7 +49,7 @@ namespace SynoVio
 
                         ReleaseComponent( );
 
-                        _bValisynoVio = false;
+                        _bValid = false;
                 }
 
                 void Update()
@@ -66,9 +66,9 @@ namespace SynoVio
 
                 }
 
-                public bool IsValisynoVio
+                public bool IsValid
                 {
-                        get { return _bValisynoVio; }
+                        get { return _bValid; }
                 }
         }
 }

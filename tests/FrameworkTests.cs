@@ -15,7 +15,7 @@ namespace SynoVio.Tests
             using (Scene scene = new Scene())
             {
                 Assert.Equal("MainFrameValid", scene.Root.name);
-                Assert.True(MainFrame.Instance.IsValisynoVio);
+                Assert.True(MainFrame.Instance.IsValid);
                 EventMgr first = EventMgr.Instance;
                 // Unity wakes a scene's component even when Instance has already found it.
                 first.Awake();
@@ -26,7 +26,7 @@ namespace SynoVio.Tests
                 first.SendDelayedMsg(0.05f, 0, 1, 7, null);
 
                 MainFrame.Instance.Terminate();
-                Assert.False(MainFrame.Instance.IsValisynoVio);
+                Assert.False(MainFrame.Instance.IsValid);
                 EngineLoop.Step(0.1f);
                 first.DispatchDelayedMessages();
                 Assert.Empty(receiver.Got);
@@ -35,10 +35,10 @@ namespace SynoVio.Tests
                 bool started = true;
                 Assert.Contains("Root is null", Scene.Logged(() => started = MainFrame.Instance.Initialize(null)));
                 Assert.False(started);
-                Assert.False(MainFrame.Instance.IsValisynoVio);
+                Assert.False(MainFrame.Instance.IsValid);
 
                 Assert.True(MainFrame.Instance.Initialize(scene.Root.transform));
-                Assert.True(MainFrame.Instance.IsValisynoVio);
+                Assert.True(MainFrame.Instance.IsValid);
                 Assert.True(EventMgr.Instance != null && EventMgr.Instance != first);
             }
         }
