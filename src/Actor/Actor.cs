@@ -173,7 +173,7 @@ namespace SynoVio.Actor
                         Quaternion rot = new Quaternion();
 
                         if ( bRotator )
-                                rot = Quaternion.Slerp( m_Transform.rotation, Quaternion.LookRotation( m_HeadingDir ), 0.3f );
+                                rot = Quaternion.Slerp( m_Transform.rotation, Quaternion.LookRotation( m_HeadingDir ), m_fRotationSpeed );
                         else
                                 rot.SetLookRotation( m_HeadingDir, Vector3.up );
 

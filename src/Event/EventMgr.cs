@@ -100,7 +100,7 @@ namespace SynoVio.Event
                         }
                         
                         // 딜레이 시간보다 작으면 바로 메세지 처리
-                        if (fDelay <= 0.0f)
+                        if (fDelay <= SEND_MSG_IMMEDIATELY)
                         {
                                 Telegram newTelegram = new Telegram(Time.time, sender, receiver, msg, obj);
                                 
