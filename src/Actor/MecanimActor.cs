@@ -50,9 +50,7 @@ namespace SynoVio.Actor
 
                         for ( int i = 0 ; i < animInfos.Length; ++i )
                         {
-                                AnimationInfo a = animInfos[i];
-
-                                animClip = a.clip;
+                                animClip = animInfos[i].clip;
                         }
 
                         if ( animState.loop )

@@ -79,9 +79,7 @@ namespace SynoVio.Misc
                 {
                         get
                         {
-                                GameObject Result = (DMonoPersistSingleton<T>._instance.gameObject != null) ? DMonoPersistSingleton<T>._instance.gameObject : null;
-
-                                return Result;
+                                return (DMonoPersistSingleton<T>._instance.gameObject != null) ? DMonoPersistSingleton<T>._instance.gameObject : null;
                         }
                 }
 
